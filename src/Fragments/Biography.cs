@@ -60,8 +60,9 @@ namespace BonusTrack.Fragments
         
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            // Inflates the layout with the container passed as its parent.
-            var view = inflater.Inflate(Resource.Layout.main_biography, container);
+            // Inflates the layout against the container without attaching it; the fragment host adds
+            // the returned view.
+            var view = inflater.Inflate(Resource.Layout.main_biography, container, false);
 
             imgBiography = view.FindViewById<ImageView>(Resource.Id.imgBiography);
             txtBiography = view.FindViewById<TextView>(Resource.Id.txtBiography);

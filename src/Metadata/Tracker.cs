@@ -195,6 +195,8 @@ namespace BonusTrack.Metadata
         }
     }
     
+    public delegate void MetadataChangedHandler(object sender, MetadataChangedEventArgs e);
+
     public class MetadataChangedEventArgs : EventArgs
     {
         public string Artist { get; }

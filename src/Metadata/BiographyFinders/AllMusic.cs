@@ -172,7 +172,7 @@ namespace BonusTrack.Metadata.BiographyFinders
 
                     // Takes the first captured value whose type is exactly Group, which skips the
                     // whole-match entry; it is null if the pattern did not match.
-                    photoUrl = result?.Groups.Where(g => g.GetType() == typeof(Group))
+                    photoUrl = result?.Groups.Where<Group>(g => g.GetType() == typeof(Group))
                         .FirstOrDefault()?.Value;
                 }
 

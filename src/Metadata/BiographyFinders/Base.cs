@@ -42,12 +42,16 @@ namespace BonusTrack.Metadata.BiographyFinders
         }
     }
 
+    public delegate void BiographySearchingHandler(object sender, BiographySearchingEventArgs e);
+
     public class BiographySearchingEventArgs : BiographyEventArgs
     {
         public BiographySearchingEventArgs(string artist) : base(artist)
         {
         }
     }
+
+    public delegate void BiographyNotFoundHandler(object sender, BiographyNotFoundEventArgs e);
 
     /// <summary>
     /// Exception is null when no biography was found, and set when loading or parsing threw.
@@ -61,6 +65,8 @@ namespace BonusTrack.Metadata.BiographyFinders
             Exception = exception;
         }
     }
+
+    public delegate void BiographyFoundHandler(object sender, BiographyFoundEventArgs e);
 
     public class BiographyFoundEventArgs : BiographyEventArgs
     {

@@ -51,12 +51,16 @@ namespace BonusTrack.Metadata.LyricsFinders
         }
     }
 
+    public delegate void LyricsSearchingHandler(object sender, LyricsSearchingEventArgs e);
+
     public class LyricsSearchingEventArgs : LyricsEventArgs
     {
         public LyricsSearchingEventArgs(string artist, string track) : base(artist, track)
         {
         }
     }
+
+    public delegate void LyricsNotFoundHandler(object sender, LyricsNotFoundEventArgs e);
 
     /// <summary>
     /// Exception is null when the page loaded but held no lyrics, and set when the load or parse
@@ -71,6 +75,8 @@ namespace BonusTrack.Metadata.LyricsFinders
             Exception = exception;
         }
     }
+
+    public delegate void LyricsFoundHandler(object sender, LyricsFoundEventArgs e);
 
     public class LyricsFoundEventArgs : LyricsEventArgs
     {
