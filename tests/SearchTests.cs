@@ -11,6 +11,13 @@ namespace Tests
     /// </summary>
     public class SearchTests
     {
+        private static Recording Refresh() => Recording.Of(() =>
+        {
+            Tracker.Instance.RefreshMetadata();
+            Tracker.Instance.RefreshLyrics();
+            Tracker.Instance.RefreshBiography();
+        });
+
         private const string LowTide = "Low tide, the boats lie down,\nhigh water, the bells in town.\n" +
             "Salt on the window, rope on the pier,\ntell me the sea will bring you here.";
 
@@ -88,12 +95,7 @@ namespace Tests
         public void BlankInputSearchesNothing()
         {
             App.Reset();
-            Assert.Empty(Recording.Of(() =>
-            {
-                Tracker.Instance.RefreshMetadata();
-                Tracker.Instance.RefreshLyrics();
-                Tracker.Instance.RefreshBiography();
-            }).Events);
+            Assert.Empty(Refresh().Events);
 
             var blankTrack = App.Play("The Night Owls", " ");
             Assert.DoesNotContain(blankTrack.Events, e => e.Args is LyricsSearchingEventArgs);
@@ -118,12 +120,7 @@ namespace Tests
             App.Reset();
             App.Play("The Night Owls", "Paper Moon");
 
-            var refresh = Recording.Of(() =>
-            {
-                Tracker.Instance.RefreshMetadata();
-                Tracker.Instance.RefreshLyrics();
-                Tracker.Instance.RefreshBiography();
-            });
+            var refresh = Refresh();
             Assert.Equal("Paper Moon", refresh.Single<MetadataChangedEventArgs>().Track);
             Assert.Equal("Paper Moon", refresh.Single<LyricsFoundEventArgs>().Track);
             Assert.Equal("The Night Owls", refresh.Single<BiographyFoundEventArgs>().Artist);

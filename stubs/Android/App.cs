@@ -129,8 +129,6 @@ namespace Android.Content
     public abstract class Context
     {
         public Resources Resources => Resources.App;
-
-        public string GetString(int resId) => Resources.GetString(resId);
     }
 
     public interface ISharedPreferencesOnSharedPreferenceChangeListener
@@ -289,7 +287,7 @@ namespace Android.App
 
         public string Title { get; set; }
 
-        public LayoutInflater LayoutInflater { get; } = new LayoutInflater();
+        internal LayoutInflater LayoutInflater { get; } = new LayoutInflater();
 
         protected internal virtual void OnCreate(Bundle savedInstanceState)
         {

@@ -32,9 +32,9 @@ namespace Android.Views
     {
         public int Id { get; set; }
         public ViewStates Visibility { get; set; }
-        public ViewGroup Parent { get; internal set; }
-        public int Width { get; private set; }
-        public int Height { get; private set; }
+        internal ViewGroup Parent { get; set; }
+        internal int Width { get; private set; }
+        internal int Height { get; private set; }
 
         public void Layout(int l, int t, int r, int b)
         {
@@ -132,7 +132,7 @@ namespace Android.Widget
 
     public class ImageView : Views.View
     {
-        public Drawable Drawable { get; private set; }
+        internal Drawable Drawable { get; private set; }
 
         public void SetImageResource(int resId)
         {
