@@ -1,6 +1,5 @@
 // Stand-in of the AndroidX bindings (Xamarin.AndroidX.*): only the members that the app calls.
 using System.Collections.Generic;
-using System.Linq;
 using System.Text;
 using Android.Content;
 using Android.Content.Res;
