@@ -67,6 +67,11 @@ namespace Tests
         [Fact]
         public void ShareAndWebsiteStartIntentsWithTheResult()
         {
+            // Before any result, Website has nothing to open.
+            Device.Intents.Clear();
+            Device.Tap(activity, Resource.Id.btnWebsiteBiography);
+            Assert.Empty(Device.Intents);
+
             var found = App.Play("Simon & The Tides", "Low Tide").Single<BiographyFoundEventArgs>();
             Device.Intents.Clear();
 
@@ -81,7 +86,7 @@ namespace Tests
 
             var website = Device.Intents.Last();
             Assert.Equal(Intent.ActionView, website.Action);
-            Assert.Equal("https://www.last.fm/music/simon+&+the+tides/+wiki", website.Data.ToString());
+            Assert.Equal("https://www.last.fm/music/simon+%26+the+tides/+wiki", website.Data.ToString());
         }
     }
 }

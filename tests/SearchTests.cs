@@ -45,7 +45,7 @@ namespace Tests
             "https://www.last.fm/images/the-night-owls.png",
             "The Night Owls are a three-piece band from Leeds, formed in 2009 by Ada Marsh & Tom Reyes.\n" +
             "Their first album, Paper Moon, was recorded in a single night.")]
-        [InlineData("lastfm", "Simon & The Tides", "https://www.last.fm/music/simon+&+the+tides/+wiki", null,
+        [InlineData("lastfm", "Simon & The Tides", "https://www.last.fm/music/simon+%26+the+tides/+wiki", null,
             "Simon & The Tides play sea shanties on electric guitars.\nThey tour the harbours of the north every summer.")]
         [InlineData("allmusic", "The Night Owls", "https://www.allmusic.com/artist/the-night-owls-mn0000000001/biography",
             "https://www.allmusic.com/images/the-night-owls.png",

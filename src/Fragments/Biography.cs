@@ -108,8 +108,11 @@ namespace BonusTrack.Fragments
 
         private void BtnWebsite_Click(object sender, EventArgs e)
         {
+            // There is no address to open until the first result arrives.
+            if (url == null)
+                return;
+
             var webIntent = new Intent(Intent.ActionView);
-            // Parse fails on a null url, which is the case until the first result arrives.
             webIntent.SetData(Android.Net.Uri.Parse(url));
             
             StartActivity(webIntent);

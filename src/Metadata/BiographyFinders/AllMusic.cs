@@ -30,7 +30,8 @@ namespace BonusTrack.Metadata.BiographyFinders
                     (@"[\s]+", "+")
                 };
 
-                var artistDefinite = artist;
+                // Escapes each word, so that a "/", "&", "?" or "#" stays part of the name.
+                var artistDefinite = Regex.Replace(artist, @"\S+", m => Uri.EscapeDataString(m.Value));
 
                 foreach (var rule in replaceRules)
                     artistDefinite = Regex.Replace(artistDefinite, rule.Item1, rule.Item2);
@@ -132,7 +133,8 @@ namespace BonusTrack.Metadata.BiographyFinders
                     (@"[\s]+", "+")
                 };
 
-                var artistDefinite = artist;
+                // Escapes each word, so that a "/", "&", "?" or "#" stays part of the name.
+                var artistDefinite = Regex.Replace(artist, @"\S+", m => Uri.EscapeDataString(m.Value));
 
                 foreach (var rule in replaceRules)
                     artistDefinite = Regex.Replace(artistDefinite, rule.Item1, rule.Item2);
